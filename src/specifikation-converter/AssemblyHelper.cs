@@ -57,7 +57,7 @@ namespace Dravilor.Specification.Converter
             get
             {
                 string xpdfFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
-                            "\\xpdf\\pdftotext.exe";
+                            Path.DirectorySeparatorChar + "xpdf" + Path.DirectorySeparatorChar + "pdftotext.exe";
                 return xpdfFolder;
             }
         }

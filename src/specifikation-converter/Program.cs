@@ -104,9 +104,9 @@ namespace Dravilor.Specification.Converter
             }
 
             // Make sure, that last char is a slash
-            if (!outputFolder.EndsWith("\\"))
+            if (!outputFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                outputFolder += "\\"; 
+                outputFolder += Path.DirectorySeparatorChar; 
             }
 
             // Get pdf-files
