@@ -52,13 +52,12 @@ namespace Dravilor.Specification.Converter
             }
         }
 
-        public string PdtToTxt
+        public string PdfToTextPath
         {
             get
             {
-                string xpdfFolder = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
+                return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
                             Path.DirectorySeparatorChar + "xpdf" + Path.DirectorySeparatorChar + "pdftotext.exe";
-                return xpdfFolder;
             }
         }
 

@@ -57,7 +57,7 @@ namespace Dravilor.Specification.Converter
                 return;
             }
 
-            if (!File.Exists(ah.PdtToTxt))
+            if (!File.Exists(ah.PdfToTextPath))
             {
                 Console.Beep();
                 Console.ForegroundColor = ConsoleColor.Red;
@@ -137,7 +137,7 @@ namespace Dravilor.Specification.Converter
                 {
                     process.StartInfo.UseShellExecute = false;
                     process.StartInfo.RedirectStandardOutput = false;
-                    process.StartInfo.FileName = ah.PdtToTxt;
+                    process.StartInfo.FileName = ah.PdfToTextPath;
                     process.StartInfo.Arguments = "-layout -enc UTF-8 \"" + fileInfo[i].FullName + "\" \"" + outputFolder + fileInfo[i].Name.Replace(fileInfo[i].Extension, ".txt") + "\"";
                     process.Start();
                     process.WaitForExit();
