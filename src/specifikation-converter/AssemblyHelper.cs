@@ -1,9 +1,7 @@
 using System;
 using System.Reflection;
-using System.Windows.Forms;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 
 namespace Dravilor.Specification.Converter
 {

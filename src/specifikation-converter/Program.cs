@@ -6,10 +6,6 @@ using System.IO;
 using System.Reflection;
 using System.Collections;
 using System.Data;
-using ExcelLibrary.SpreadSheet;
-using ExcelLibrary.BinaryFileFormat;
-using ExcelLibrary.CompoundDocumentFormat;
-using ExcelLibrary.CompoundBinaryFile;
 
 namespace Dravilor.Specification.Converter
 {

@@ -66,10 +66,3 @@ namespace ExcelLibrary
         }
     }
 }
-
-// Program.cs imports these namespaces of ExcelLibrary and calls nothing in them:
-// a namespace exists for the compiler only where a type stands in it.
-namespace ExcelLibrary.SpreadSheet { class Namespace { } }
-namespace ExcelLibrary.BinaryFileFormat { class Namespace { } }
-namespace ExcelLibrary.CompoundDocumentFormat { class Namespace { } }
-namespace ExcelLibrary.CompoundBinaryFile { class Namespace { } }
