@@ -4,7 +4,6 @@ using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Collections;
 using System.Data;
 
 namespace Dravilor.Specification.Converter
@@ -12,7 +11,7 @@ namespace Dravilor.Specification.Converter
     class Program
     {
         /// <summary>
-        /// The m ain.
+        /// The main.
         /// </summary>
         /// <param name="args">
         /// The args.
@@ -22,7 +21,6 @@ namespace Dravilor.Specification.Converter
             string inputFolder = string.Empty;
             string outputFolder = string.Empty;
             List<string> listContent = new List<string>();
-            ArrayList alListItems = new ArrayList();
             DateTime dTime;
 
             // Making dataset for Excel
@@ -122,8 +120,8 @@ namespace Dravilor.Specification.Converter
             Console.WriteLine("|-----------------------|------------------------|");
             Console.WriteLine("0%                     50%                    100%");
             Console.WriteLine("Processing PDF files");
-            int it = fileInfo.Length;
-            int qt = 50;
+            int total = fileInfo.Length;
+            int barWidth = 50;
             int iProg = 0;
             int cProg = 0;
             char c = '.';
@@ -139,7 +137,7 @@ namespace Dravilor.Specification.Converter
                     process.WaitForExit();
                 }
 
-                int currProgress = (((iProg += 1) * qt) / it);
+                int currProgress = (((iProg += 1) * barWidth) / total);
                 while (cProg != currProgress)
                 {
                     cProg += 1; 
@@ -163,7 +161,7 @@ namespace Dravilor.Specification.Converter
             }
             
             Console.WriteLine("Reading text files");
-            it = fileInfo.Length;
+            total = fileInfo.Length;
             iProg = 0;
             cProg = 0;
 
@@ -177,7 +175,7 @@ namespace Dravilor.Specification.Converter
                     }                
                 }
 
-                int currProgress = (((iProg += 1) * qt) / it);
+                int currProgress = (((iProg += 1) * barWidth) / total);
                 while (cProg != currProgress)
                 {
                     cProg += 1;
@@ -188,7 +186,7 @@ namespace Dravilor.Specification.Converter
             Console.WriteLine(Environment.NewLine);
 
             Console.WriteLine("Parsing text files");
-            it = listContent.Count;
+            total = listContent.Count;
             iProg = 0;
             cProg = 0;
 
@@ -208,7 +206,7 @@ namespace Dravilor.Specification.Converter
                     }
                 }
                 
-                int currProgress = (((iProg += 1) * qt) / it);
+                int currProgress = (((iProg += 1) * barWidth) / total);
                 while (cProg != currProgress)
                 {
                     cProg += 1;
