@@ -148,10 +148,7 @@ namespace Dravilor.Specification.Converter
         {
             get
             {
-                int h = _varighed.Hours;
-                int m = _varighed.Minutes;
-                int o = ((h * 60) + m) + 1;
-                return o;
+                return (_varighed.Hours * 60) + _varighed.Minutes + 1;
             }
         }
     }
